@@ -10,7 +10,7 @@ public class Bonus : MonoBehaviour {
 	private void OnTriggerEnter(){
 		Debug.Log("ENTER BONUS: "+type);
 		if (type == 1) {
-			GameObject.Find ("lvl").GetComponent<lvl>().timef();
+			GameObject.Find ("lvl").GetComponent<LevelManager>().timef();
 		} else {
 			GameObject.Find ("plr").GetComponent<Plr>().heartP();
 		}

@@ -29,8 +29,8 @@ public class LevelManager : MonoBehaviour {
 
     Vector3 tp;
 
-    PlayerController plr;
-    HudView uic;
+    Plr plr;
+    UIc uic;
 
     AudioSource nxt;
 
@@ -43,9 +43,9 @@ public class LevelManager : MonoBehaviour {
     bool nxtp = false;
 
     void Start () {
-        plr = GameObject.Find ("plr").GetComponent<PlayerController> ();
+        plr = GameObject.Find ("plr").GetComponent<Plr> ();
         nxt = plr.GetComponent<AudioSource> ();
-        uic = GameObject.Find ("Cnv").GetComponent<HudView> ();
+        uic = GameObject.Find ("Cnv").GetComponent<UIc> ();
         CreateM ();
     }
 	

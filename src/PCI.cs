@@ -6,13 +6,13 @@ public class PCI : MonoBehaviour {
 	private float Vr = 0,Hr = 0,_Vr,_Hr;
 
 	private Plr plr;
-	private lvl Lvl;
+	private LevelManager Lvl;
 	private int n = 0, obj = 0;
 
 
 	void Start () {
 		plr = GameObject.Find("plr").GetComponent<Plr>();
-		Lvl = GameObject.Find("lvl").GetComponent<lvl>();
+		Lvl = GameObject.Find("lvl").GetComponent<LevelManager>();
 	}
 
 

@@ -8,7 +8,7 @@ public class Touch : MonoBehaviour {
 	private float Vr = 0, Hr = 0, _Vr, _Hr;
 	private Vector2 start,end;
 	private Plr plr;
-	private lvl Lvl;
+	private LevelManager Lvl;
 	private bool mov = false,em = false,ch = false;
 	public bool sh = false;
 
@@ -18,7 +18,7 @@ public class Touch : MonoBehaviour {
     
 	void Start () {
 		plr = GameObject.Find("plr").GetComponent<Plr>();
-		Lvl = GameObject.Find ("lvl").GetComponent<lvl> ();
+		Lvl = GameObject.Find ("lvl").GetComponent<LevelManager> ();
     }
 
     public void Shft()

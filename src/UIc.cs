@@ -11,7 +11,7 @@ using System;
 public class UIc : MonoBehaviour {
 	public Touch tch;
 	public Plr plr;
-	public lvl Lvl;
+	public LevelManager Lvl;
 	public ads ad;
 	public NativeShare shr;
 	float shrc;
@@ -375,7 +375,7 @@ public class UIc : MonoBehaviour {
 		start2.SetActive(false);
 		game.SetActive(true);
 		plr.pus=false;
-		Lvl.pus=false;
+		Lvl.IsPaused=false;
 		pgs=2;
 	}
 	public void sHelp(){
@@ -390,14 +390,14 @@ public class UIc : MonoBehaviour {
 			pause.SetActive(false);
 			game.SetActive(true);
 			plr.pus=false;
-			Lvl.pus=false;
+			Lvl.IsPaused=false;
 			pus=false;
 			pgs=2;
 		}else{
 			game.SetActive(false);
 			pause.SetActive(true);
 			plr.pus=true;
-			Lvl.pus=true;
+			Lvl.IsPaused=true;
 			pus=true;
 			pgs=3;
 			ad.ShowP();
@@ -465,7 +465,7 @@ public class UIc : MonoBehaviour {
 		Lvl.Restart();
 		plr.Restart();
 		plr.pus=true;
-		Lvl.pus=true;
+		Lvl.IsPaused=true;
 		pause.SetActive(false);
 		game.SetActive(false);
 		start.SetActive(true);
