@@ -130,9 +130,9 @@ public class LevelManager : MonoBehaviour {
     }
     
     public void shift() {
-        // While slow time is active, ospeed already holds the unhalved base speed, so it is not
-        // overwritten with the halved value.
-        if (!time)
+        // While slow time or a boost is active, ospeed already holds the base speed, so it is not
+        // overwritten with the halved or boosted value.
+        if (!time && !IsShifted)
             ospeed = speed;
         speed = 40F;
         IsShifted = true;

@@ -187,6 +187,7 @@ public class Plr : MonoBehaviour {
 
 	public void Restart(){
 		heart = 0;
+		uic.Hr (heart);
 		mv = 0;
 		obj = 0;
 		mpt = 0;
