@@ -47,12 +47,12 @@ public abstract class Play {
 		var grid = Text("tmp");
 		if (match) Reach();
 		else if (plr.obj == lvl.TileType) Run("Space");
-		Until(() => Text("tmp") != grid || Shows("dead"));
+		Until(() => Text("tmp") != grid || lvl.dead);
 	}
 
 	/// <summary>Ends the run with a miss; the piece has no heart left.</summary>
 	protected static void Die() {
 		Arrive(false);
-		Assert.True(Shows("dead"));
+		Until(() => Shows("dead"));
 	}
 }
