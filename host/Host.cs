@@ -1,7 +1,6 @@
 // The console start that does the Unity host's part: it builds the scene in code, runs frames of
 // 0.02 s through the engine stand-in, takes one command a line and prints one status line after each.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -193,13 +192,11 @@ public static class Host {
 	}
 
 	/// <summary>An object under Cnv by name, shown or not.</summary>
-	public static GameObject Find(string name) => Tree(Cnv.transform).First(g => g.name == name);
-
-	static IEnumerable<GameObject> Tree(Transform t) => t.Cast<Transform>().SelectMany(c => new[] { c.gameObject }.Concat(Tree(c)));
+	public static GameObject Find(string name) => Engine.Tree(Cnv).Skip(1).First(g => g.name == name);
 
 	/// <summary>The objects showing under Cnv with their texts, then the piece's and the target's shape@cell.</summary>
 	public static string Status() {
-		var shown = Tree(Cnv.transform).Where(g => g.activeInHierarchy)
+		var shown = Engine.Tree(Cnv).Skip(1).Where(g => g.activeInHierarchy)
 			.Select(g => g.GetComponent<Text>() is Text t && t.text != "" ? g.name + ":" + t.text : g.name);
 		var p = GameObject.Find("plr").GetComponent<Plr>();
 		var l = GameObject.Find("lvl").GetComponent<LevelManager>();

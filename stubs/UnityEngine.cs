@@ -162,7 +162,8 @@ namespace UnityEngine {
 
 		public static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
 
-		static IEnumerable<GameObject> Tree(GameObject g) =>
+		/// <summary>The object, then each object under it.</summary>
+		public static IEnumerable<GameObject> Tree(GameObject g) =>
 			new[] { g }.Concat(g.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject)));
 
 		static IEnumerable<T> Live<T>() => All().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>();
