@@ -117,7 +117,9 @@ public class LevelManager : MonoBehaviour {
                 if (ttm <= 0F) {
                     uic.Tm ("0");
                     time = false;
-                    speed = ospeed;
+                    // A running boost keeps its speed; its grid restores ospeed when it resolves.
+                    if (!IsShifted)
+                        speed = ospeed;
                 } else {
                     // The countdown rounds up, so 9.2 seconds left shows "10".
                     uic.Tm (Mathf.Ceil (ttm).ToString ());

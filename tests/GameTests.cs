@@ -138,6 +138,18 @@ public class GameTests : Play {
 		Assert.Equal(1.5f, lvl.speed);
 		Until(() => !lvl.time);
 		Assert.Equal(3, lvl.speed);
+		// Slow time runs out during a boost: the boost holds until its grid resolves.
+		Arrive(true);
+		Run("wait 2");
+		lvl.timef();
+		Arrive(true);
+		Reach();
+		Until(() => Text("ttm") == "1");
+		Run("wait 0.9", "LeftShift");
+		Until(() => !lvl.time);
+		Assert.Equal(40, lvl.speed);
+		Arrive(true);
+		Assert.Equal(3, lvl.speed);
 	}
 
 	[Fact]
