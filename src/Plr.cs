@@ -23,7 +23,7 @@ public class Plr : MonoBehaviour {
 	void Start () {
 		uic = GameObject.Find ("Cnv").GetComponent<UIc> ();
 
-		plr = (GameObject)Instantiate (plrs [obj]);
+		plr = Instantiate (plrs [obj]);
 		plr.transform.parent = transform;
 		plr.transform.localPosition = new Vector3 (0, 0, 0);
 	}
@@ -170,7 +170,7 @@ public class Plr : MonoBehaviour {
 				obj++;
 			}
 			Destroy (plr);
-			plr = (GameObject)Instantiate (plrs [obj]);
+			plr = Instantiate (plrs [obj]);
 			plr.transform.parent = transform;
 			plr.transform.localPosition = new Vector3 (0, 0, 0);
 		}
@@ -194,7 +194,7 @@ public class Plr : MonoBehaviour {
 		// Cell 4 is the origin, matching the position set below, so no glide follows a restart.
 		pos = 4;
 		Destroy (plr);
-		plr = (GameObject)Instantiate (plrs [obj]);
+		plr = Instantiate (plrs [obj]);
 		plr.transform.parent = transform;
 		plr.transform.localPosition = new Vector3 (0, 0, 0);
 		transform.position = new Vector3 (0, 0, 0);
