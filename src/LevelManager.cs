@@ -303,14 +303,12 @@ public class LevelManager : MonoBehaviour {
 
     int[] nm(int n) {
 
-        int[] t;
-
         if (n == 1) {
             // A single-tile grid holds only the target, always at position 4.
             int[] s = new int[1];
             s [0] = TileType;
             tobp = 4;
-            t = s;
+            return s;
         } else if (n == 2) {
             int[] s = new int[3];
             s [0] = rnm ();
@@ -338,7 +336,7 @@ public class LevelManager : MonoBehaviour {
                     tobp = 5;
                     break;
             }
-            t = s;
+            return s;
 
         } else if (n == 3) {
             int[] s = new int[6];
@@ -372,7 +370,7 @@ public class LevelManager : MonoBehaviour {
                     tobp = 2;
                     break;
             }
-            t = s;
+            return s;
 
         } else if (n == 4) {
             int[] s = new int[9];
@@ -460,12 +458,10 @@ public class LevelManager : MonoBehaviour {
                     tobp = 8;
                     break;
             }
-            t = s;
+            return s;
 
         } else
-            t = new int[0];
-
-        return t;
+            return new int[0];
 
 
     }
