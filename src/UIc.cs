@@ -108,7 +108,7 @@ public class UIc : MonoBehaviour {
 			}
 			else
 			{
-				bdt.text = "" + Mathf.Ceil(tmrt) + "";
+				bdt.text = Mathf.Ceil(tmrt).ToString();
 			}
 		}
 		if (Input.GetKeyDown(KeyCode.Escape)){
